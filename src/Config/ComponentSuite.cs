@@ -3,7 +3,6 @@ namespace Mobilus.Stereo
 	using Mobilus.Helper;
   using System.Xml.Serialization;
   using Mobilus.FMod;
-	using Obdalin.PhidgetsNET;
   using Mobilus.Skin;
 	using Mobilus.Skin.Absolutes;
 

@@ -6,7 +6,6 @@ namespace Mobilus
 	using Mobilus.Skin;
 	
 	using Microsoft.Win32;
-	using Obdalin.PhidgetsNET;
 
 	public class Auxillary : System.Windows.Forms.Form
 	{

@@ -13,7 +13,6 @@ namespace Mobilus
 	using Mobilus.Media;
 	using Mobilus.FMod;
 	using Microsoft.Win32;
-	using Obdalin.PhidgetsNET;
   
 	#region enums
 	
@@ -161,6 +160,11 @@ namespace Mobilus
       sp.Update();
 			#endregion
 
+			#region Setup Phidget Manager
+			if (Config.Current.EnablePhidgetControl)
+				Phidget.PhidgetManager.Current = new Phidget.PhidgetManager();
+			#endregion
+
 			#region Close Splash Screen
 			sp.Close();
       sp.Dispose();
@@ -186,7 +190,8 @@ namespace Mobilus
 
 			#region Register Window 'AlwaysOnTop'
 			winInfo = new Sdl.SDL_SysWMinfo_Windows ();
-			Sdl.SDL_GetWMInfo ( ref winInfo );
+			if (System.Environment.OSVersion.Platform == PlatformID.Win32NT) //SDL writes a larger X11 record elsewhere
+				Sdl.SDL_GetWMInfo ( out winInfo );
 
 			Win32.SetWindowPos(new System.IntPtr(winInfo.window), System.IntPtr.Zero, Config.Current.ScreenPosition.X, Config.Current.ScreenPosition.Y, SkinManager.Current.ActiveSkin.Width, SkinManager.Current.ActiveSkin.Height, 0);
 			#endregion

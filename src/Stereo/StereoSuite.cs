@@ -2,7 +2,6 @@ namespace Mobilus.Stereo
 {
 	using System.Xml.Serialization;
 	using Mobilus.Skin;
-	using Obdalin.PhidgetsNET;
   using Mobilus.Skin.Absolutes;
 
 	[XmlInclude(typeof(StereoAmplifier))]

@@ -205,7 +205,7 @@ namespace Mobilus
           Listbox lb = null;
 
           //maybe its our listbox!?
-          if(ci.Object == ((Listbox)Sender).Name)
+          if(Sender is Listbox && ci.Object == ((Listbox)Sender).Name)
             lb = (Listbox)Sender;
           else
             lb = SkinManager.Current.ActiveSkin.GetListbox(ci.Object);

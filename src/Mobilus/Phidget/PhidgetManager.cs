@@ -6,7 +6,14 @@ namespace Mobilus.Phidget
 {
 	public class PhidgetManager
 	{
+        public static PhidgetManager Current;
         private PhidgetInterfaceKitClass IKs;
+
+        public PhidgetManager() {
+            IKs = new PhidgetInterfaceKitClass();
+            IKs.OnSensorChange += new SensorChangeEventHandler(IKs_OnSensorChange);
+            IKs.Open();
+        }
 
 
         private void IKs_OnSensorChange(int Index, int SensorValue) {

@@ -33,8 +33,8 @@ namespace Mobilus.Skin
             foreach (string dir in dirs)
             {
                 var fi = new FileInfo(Path.GetFullPath(dir) + "\\skin.xml");
-                string[] tmp = fi.FullName.Split("\\".ToCharArray());
-                SkinList[i] = LoadSkin(tmp[tmp.Length - 2]);
+                string[] tmp = fi.FullName.Split("\\/".ToCharArray());
+                ActiveSkin = SkinList[i] = LoadSkin(tmp[tmp.Length - 2]); //the skin being checked is the active one until SetActiveSkin
                 SkinList[i].IntegrityCheck();
 
                 Log.Verbose(

@@ -8,6 +8,7 @@ using System.Drawing;
 using SdlDotNet;
 using Mobilus.Helper;
 using Mobilus.XML;
+using Font = SdlDotNet.Font;
 
 #endregion
 

@@ -3,6 +3,7 @@ using System.Drawing;
 using SdlDotNet;
 using Mobilus.Helper;
 using System.Xml.Serialization;
+using Font = SdlDotNet.Font;
 
 namespace Mobilus.Skin.InterfaceObjects
 {
