@@ -4,6 +4,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Mobilus.Skin;
@@ -64,6 +65,12 @@ namespace Mobilus.Tests
         // (clicking and waiting), then Escape ends the program.
         public static void Start(Action user = null)
         {
+            // As in a new process: no log, skins or static event handlers (which would act too) of an earlier start
+            Mobilus.Helper.Log.Dispose();
+            SkinManager.Current = null;
+            foreach (Type c in new[] { typeof(SdlDotNet.Events), typeof(Mobilus.Media.MediaManager), typeof(Environment) })
+                foreach (FieldInfo f in c.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+                    if (typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
             Exception failure = null;
             Thread t = new Thread(() =>
             {

@@ -22,7 +22,8 @@ namespace Mobilus
 		protected override void Dispose(bool disposing)
 		{
 			base.Dispose(disposing);
-			System.Windows.Forms.Application.DoEvents();
+			if (disposing) //not from the finalizer, which runs after Die's exit has closed the display
+				System.Windows.Forms.Application.DoEvents();
 		}
 
 		private void InitializeComponent()

@@ -34,6 +34,7 @@ namespace Mobilus.FMod {
                     throw new Exception("Mix_OpenAudio: " + SdlMixer.Mix_GetError());
 
                 this.AudioOpen = true;
+                AppDomain.CurrentDomain.ProcessExit += delegate { SdlMixer.Mix_CloseAudio(); }; // ends SDL's audio thread before the libraries unload
                 SdlMixer.Mix_VolumeMusic((int)Math.Round(this.Volume * SdlMixer.MIX_MAX_VOLUME));
                 Log.Info("Audio opened: 44100 Hz, 16 bit, stereo");
             } catch (Exception e) {

@@ -91,7 +91,16 @@ namespace Mobilus.Media {
         }
 
         public void SetDirectory(string Directory) {
-
+            if (Directory.StartsWith(Config.Current.MediaDirectory)) //a full path: the index keeps it relative
+                Directory = Directory.Remove(0, Config.Current.MediaDirectory.Length);
+            int first = this.CurrentMedia.GetFirstTrackIndex(Directory);
+            if (first < 0) {
+                Log.Verbose("No tracks in directory " + Directory);
+                return;
+            }
+            this.CurrentDirectory = Directory;
+            this.CurrentTrackID = first;
+            OnDirectoryChange(this, new ChangedEventArgs(this.CurrentDirectory));
         }
        
         public void PreviousDirectory() {
@@ -116,7 +125,7 @@ namespace Mobilus.Media {
         public string FirstTrack() {
 
              
-        	OnTrackChange(this, new ChangedEventArgs(this.CurrentMedia.GetFullTrackLocation(this.CurrentTrackID)));
+        	OnTrackChange(this, new ChangedEventArgs(this.FormatMediaString()));
         
             return "";
         }

@@ -40,7 +40,7 @@ namespace Mobilus
 						return(MediaManager.Current.CurrentMedia.Items[MediaManager.Current.CurrentTrackID].GetFullPath());
 
 					case "CurrentTrackName": 
-						return(MediaManager.Current.CurrentTrack);
+						return(MediaManager.Current.FormatMediaString());
 						
 					case "CurrentDirectory":
 						return(MediaManager.Current.CurrentTrack);
@@ -296,6 +296,7 @@ namespace Mobilus
 				{			
 				  SoundManager.Current.PlayTrack(tmpString);
 				  MediaManager.Current.SetCurrentTrack(tmpString);
+				  MediaManager.Current.FirstTrack();
 
 				  Helper.Log.Verbose("Playing media / "+ tmpString);
 				}

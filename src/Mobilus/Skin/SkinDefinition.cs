@@ -157,7 +157,7 @@ namespace Mobilus.Skin
                 {
                     DropDownOverlay.Fill(Color.Empty);
                     ActiveDropdownScreen.Render(DropDownOverlay, Debug);
-                    sfc.Blit(DropDownOverlay, new Point(0, DropDownPosition - Height/2),
+                    sfc.Blit(DropDownOverlay, new Point(0, 0),
                              new Rectangle(new Point(0, DropDownOverlay.Height - DropDownPosition),
                                            new Size(Width, DropDownPosition)));
                 }
@@ -183,7 +183,7 @@ namespace Mobilus.Skin
         {
             //Update current track
             SetTextArea("CurrentTrack", Path.GetFileName(e.Text));
-            foreach (Listbox l in ActiveScreen.ListBoxes)
+            if (ActiveScreen.ListBoxes != null) foreach (Listbox l in ActiveScreen.ListBoxes)
                 l.OnTrackChange(e);
         }
 
@@ -191,7 +191,7 @@ namespace Mobilus.Skin
         //listboxes currently active to refresh themselves.
         private void Skin_DirectoryChanged(object sender, ChangedEventArgs e)
         {
-            foreach (Listbox l in ActiveScreen.ListBoxes)
+            if (ActiveScreen.ListBoxes != null) foreach (Listbox l in ActiveScreen.ListBoxes)
                 l.OnShow();
         }
 
@@ -293,6 +293,7 @@ namespace Mobilus.Skin
             }
             if (_screenindex <= 0) return;
             ActiveDropdownScreenIndex = _screenindex;
+            ActiveDropdownScreen.OnShow();
             DDStatus = DropDownStatus.Expanding;
         }
 

@@ -164,6 +164,7 @@ namespace Mobilus.Skin
         public void GetSkinList(Listbox lb)
         {
             Log.Verbose("Dumping " + SkinList.Length + " into Listbox " + lb.Name);
+            lb.ClearItems();
             foreach (SkinDefinition skin in SkinList)
                 if (skin != null && skin.Name != null)
                     lb.AddItem(skin.Name, skin.SkinDirectoryName);

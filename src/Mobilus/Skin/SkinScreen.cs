@@ -36,6 +36,7 @@ namespace Mobilus.Skin
         private SdlDotNet.Surface Background;
 
         private SdlDotNet.Surface BackgroundOver;
+        private int RenderedLightLevel = -1;
 
         /// <summary>
         /// Contains all of the interface elements of a Screen, propogating events down into the screen objects
@@ -100,6 +101,7 @@ namespace Mobilus.Skin
         public void UpdateInterfaceSurfaces()
         {
             double CoevorsAmbientLightModifiers = Environment.AmbientLightLevel/1000.0;
+            RenderedLightLevel = Environment.AmbientLightLevel;
             string skinsPath = SkinManager.Current.GetSkinPath(ParentSkin.Name);
             SdlDotNet.Surface ImageSurface = null;
             SdlDotNet.Surface DayImageSurface = null;
@@ -315,6 +317,7 @@ namespace Mobilus.Skin
         public void OnShow()
         {
             //Trigger Background rendering
+            if (RenderedLightLevel != Environment.AmbientLightLevel) UpdateInterfaceSurfaces();
             if (ListBoxes != null)
                 foreach (Listbox l in ListBoxes)
                     l.OnShow();

@@ -106,10 +106,11 @@ namespace Mobilus.Skin.InterfaceObjects
 
         public override void OnHide()
         {
-            p.CloseMainWindow();
+            if (!p.HasExited) //a program that ended by itself has no window to close: Mono throws
+                p.CloseMainWindow();
             p.Close();
 
-            this.pb = null;
+            //this.pb = null; //the next OnShow uses it again
 
             ApplicationHandle = IntPtr.Zero;
             startinfo = null;
