@@ -67,12 +67,6 @@ namespace Mobilus.FMod {
 
         public void PlayTrack() {
             MediaManager mm = MediaManager.Current;
-            if (mm == null || mm.CurrentMedia == null || mm.CurrentMedia.Items == null
-                || mm.CurrentTrackID < 0 || mm.CurrentTrackID >= mm.CurrentMedia.Items.Length) {
-                Log.Verbose("No current track to play");
-                return;
-            }
-
             this.PlayTrack(mm.CurrentMedia.Items[mm.CurrentTrackID].GetFullPath());
             mm.FirstTrack();
         }
