@@ -135,7 +135,6 @@ namespace SdlDotNet
 		}
 
 		// Native SDL_Surface: Uint32 flags; SDL_PixelFormat *format; int w, h; ...
-		private int Flags { get { return Marshal.ReadInt32(handle, 0); } }
 		private IntPtr Format { get { return Marshal.ReadIntPtr(handle, IntPtr.Size); } }
 		public int Width { get { return Marshal.ReadInt32(handle, 2 * IntPtr.Size); } }
 		public int Height { get { return Marshal.ReadInt32(handle, 2 * IntPtr.Size + 4); } }
@@ -178,18 +177,14 @@ namespace SdlDotNet
 		// Setting it sets and turns on the colour key; Transparent turns it on/off.
 		public Color TransparentColor
 		{
-			get { return transparentColor; }
 			set { transparentColor = value; Sdl.SDL_SetColorKey(handle, Sdl.SDL_SRCCOLORKEY, Map(value)); }
 		}
 		public bool Transparent
 		{
-			get { return (Flags & Sdl.SDL_SRCCOLORKEY) != 0; }
 			set { Sdl.SDL_SetColorKey(handle, value ? Sdl.SDL_SRCCOLORKEY : 0, value ? Map(transparentColor) : 0); }
 		}
-		// Per-surface alpha: format->alpha sits after the pointer, 10 bytes and 5 Uint32s.
 		public byte AlphaValue
 		{
-			get { return Marshal.ReadByte(Format, IntPtr.Size + 32); }
 			set { Sdl.SDL_SetAlpha(handle, Sdl.SDL_SRCALPHA, value); }
 		}
 
