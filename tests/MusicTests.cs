@@ -77,6 +77,35 @@ namespace Mobilus.Tests
         }
 
         [Fact]
+        public void AFolderOfOneTrackListsThatTrack()
+        {
+            string dir = MobilusHome.Make();
+            Directory.Delete(dir + "/Music/Album Two", true);
+            File.Delete(dir + "/Music/Album One/02 High.wav");
+            System.Drawing.Color row = System.Drawing.Color.Empty;
+            MobilusHome.Start(() => { MobilusHome.Click(300, 89); row = MobilusHome.Pixel(11, 81); }); // select the one item
+
+            Assert.Equal(System.Drawing.Color.FromArgb(255, 220, 0).ToArgb(), row.ToArgb()); // its SelectedBackColor is drawn
+        }
+
+        [Fact]
+        public void ATrackEndingInTheSameFolderKeepsTheListsSelections()
+        {
+            MobilusHome.Make();
+            bool[] selected = null;
+            MobilusHome.Start(() =>
+            {
+                foreach (int x in new[] { 747, 690, 45 }) MobilusHome.Click(x, x == 690 ? 105 : 440); // Lists, Select all, Play
+                for (int i = 0; i < 50 && MediaManager.Current.CurrentTrackID == 0; i++) Thread.Sleep(100);
+                Thread.Sleep(200);
+                selected = Screen("Lists").ListBoxes[0].Items.Cast<ListboxItem>().Select(i => i.Selected).ToArray();
+            });
+
+            Assert.Equal(1, MediaManager.Current.CurrentTrackID); // the first track ended, the second of its folder plays
+            Assert.Equal(new[] { true, true }, selected);
+        }
+
+        [Fact]
         public void VolumeSliderStartsAtTheVolumeAndDraggingSetsIt()
         {
             MobilusHome.Make();

@@ -150,6 +150,7 @@ namespace Mobilus
 			{
 				Die("Could not set Media Directory from config file\n\nCheck the <MediaDirectory></MediaDirectory> Entry in Config.XML is correctly set");
 			}
+			MediaManager.Current.SetFirstDirectory();
 
 		  sp.Update();
 			#endregion

@@ -119,7 +119,7 @@ namespace Mobilus.Skin.InterfaceObjects
 		}
 		public override bool Render(Surface Screen, Surface BackgroundOn, bool Debug)
 		{
-			if(this.Items.Count > 1)
+			if(this.Items.Count > 0)
 			{
 				int BeginIndex = (int)Math.Floor((double)(this.ScrollPosition / (int.Parse(FontSize)+2)));
 				int EndIndex = (int)Math.Floor((double)((this.ScrollPosition+this.Height) / (int.Parse(FontSize)+2)));
