@@ -188,6 +188,19 @@ namespace SdlDotNet
 			set { Sdl.SDL_SetAlpha(handle, Sdl.SDL_SRCALPHA, value); }
 		}
 
+		// A System.Drawing copy, read back from SDL's own BMP writer.
+		public Bitmap Bitmap
+		{
+			get
+			{
+				string file = Path.GetTempFileName();
+				Sdl.SDL_SaveBMP(handle, file);
+				Bitmap b = new Bitmap(new MemoryStream(File.ReadAllBytes(file)));
+				File.Delete(file);
+				return b;
+			}
+		}
+
 		// Rectangles are clipped to the surface: SDL_UpdateRects itself does not.
 		public void Update(RectangleCollection rects)
 		{

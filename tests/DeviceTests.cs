@@ -79,7 +79,8 @@ namespace Mobilus.Tests
         {
             MobilusHome.Make("<EnableAuxillaryWindow>false", "<EnableAuxillaryWindow>" + enabled.ToString().ToLower());
             var before = Application.OpenForms.OfType<Auxillary>().ToList();
-            MobilusHome.Start();
+            System.Drawing.Bitmap atStart = null, afterPlay = null;
+            MobilusHome.Start(() => { atStart = Shot(); MobilusHome.Click(45, 440); afterPlay = Shot(); }); // Play
             var aux = Application.OpenForms.OfType<Auxillary>().Except(before).ToList();
             try
             {
@@ -88,8 +89,19 @@ namespace Mobilus.Tests
                 Assert.True(aux[0].Visible);
                 Assert.Equal(FormBorderStyle.None, aux[0].FormBorderStyle);
                 Assert.Equal(new System.Drawing.Rectangle(800, 0, 320, 240), aux[0].Bounds);
+                foreach (int y in new[] { 20, 100, 200 }) // the Aux screen's background is drawn in it
+                    Assert.Equal(MobilusHome.ImagePixel("Classic/aux_day.png", 300, y), atStart.GetPixel(300, y));
+                Assert.Contains(Enumerable.Range(10, 200), x => atStart.GetPixel(x, 118) != afterPlay.GetPixel(x, 118)); // and redrawn with the track's name
             }
             finally { aux.ForEach(f => f.Close()); }
+        }
+
+        // What the screen shows where the auxiliary window stands
+        static System.Drawing.Bitmap Shot()
+        {
+            var shot = new System.Drawing.Bitmap(320, 240);
+            using (var g = System.Drawing.Graphics.FromImage(shot)) g.CopyFromScreen(800, 0, 0, 0, shot.Size);
+            return shot;
         }
 
         [Fact]

@@ -174,6 +174,15 @@ namespace Mobilus.Skin
         public void RenderAuxillary(bool Debug)
         {
             AuxillaryChanged = false;
+            if (auxWindow == null || ActiveAuxillaryScreen == null) return;
+            using (var sfc = new SdlDotNet.Surface(AuxWidth, AuxHeight))
+            {
+                ActiveAuxillaryScreen.Render(sfc, Debug);
+                //No message loop runs: draw straight onto the window
+                using (Bitmap image = sfc.Bitmap)
+                using (Graphics g = auxWindow.CreateGraphics())
+                    g.DrawImage(image, 0, 0);
+            }
         }
 
         //This event is fired whenever the current track changes, the Skin forwards the event to all the child
