@@ -82,10 +82,14 @@ namespace Mobilus.Tests
             string dir = MobilusHome.Make();
             Directory.Delete(dir + "/Music/Album Two", true);
             File.Delete(dir + "/Music/Album One/02 High.wav");
-            System.Drawing.Color row = System.Drawing.Color.Empty;
-            MobilusHome.Start(() => { MobilusHome.Click(300, 89); row = MobilusHome.Pixel(11, 81); }); // select the one item
+            int selected = System.Drawing.Color.FromArgb(255, 220, 0).ToArgb(), row = 0; // the list's SelectedBackColor
+            MobilusHome.Start(() =>
+            {
+                MobilusHome.Click(300, 89); // select the one item
+                for (int i = 0; i < 30 && row != selected; i++, Thread.Sleep(100)) row = MobilusHome.Pixel(11, 81).ToArgb(); // a slow machine draws it later
+            });
 
-            Assert.Equal(System.Drawing.Color.FromArgb(255, 220, 0).ToArgb(), row.ToArgb()); // its SelectedBackColor is drawn
+            Assert.Equal(selected, row); // its SelectedBackColor is drawn
         }
 
         [Fact]
