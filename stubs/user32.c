@@ -10,7 +10,6 @@ int SetWindowPos(void *hwnd, void *after, int x, int y, int cx, int cy, unsigned
 int GetClientRect(void *hwnd, RECT *rect) { memset(rect, 0, sizeof *rect); return 1; }
 void *GetDesktopWindow(void) { return 0; }
 int BringWindowToTop(void *hwnd) { return 1; }
-void *GetDC(void *hwnd) { return 0; }
 void *SetParent(void *child, void *parent) { return 0; }
 unsigned GetWindowLong(void *hwnd, int index) { return 0; }
 int SetWindowLong(void *hwnd, int index, int value) { return 0; }

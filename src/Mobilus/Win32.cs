@@ -32,9 +32,6 @@ namespace Mobilus
 		public static extern bool BringWindowToTop(IntPtr hWnd);
 
 		[DllImport("user32.dll")]
-		public static extern IntPtr GetDC(IntPtr hWnd);
-
-		[DllImport("user32.dll")]
 		public static extern IntPtr SetParent(IntPtr hWndChild, IntPtr hWndNewParent);
 
 		[DllImport("user32.dll")]

@@ -210,10 +210,10 @@ namespace Mobilus.Skin
         public bool IntegrityCheck()
         {
             bool _integritystatus = true;
-            if (Function.IsNull(ActiveScreen))
-                _integritystatus = false;
+            if (Function.IsNull(Screens) || Screens.Length == 0)
+                return false; //no screens: nothing below can run
 
-            if (Function.IsNull(Screens))
+            if (Function.IsNull(ActiveScreen))
                 _integritystatus = false;
 
             //Integrity check all the screens and all their contained objects
@@ -271,7 +271,7 @@ namespace Mobilus.Skin
         //Searches the interface for the requested Listbox
         public Listbox GetListbox(string Name)
         {
-            if (Name == "") return new Listbox();
+            if (Name == "" || ActiveScreen.ListBoxes == null) return new Listbox();
             foreach (Listbox l in ActiveScreen.ListBoxes)
             {
                 if (l.Name.ToLower() == Name.ToLower())
@@ -323,7 +323,7 @@ namespace Mobilus.Skin
                                             AuxWidth, AuxHeight);
                     
                       
-                    Win32.BringWindowToTop(Win32.GetDC(auxWindow.Handle));
+                    Win32.BringWindowToTop(auxWindow.Handle);
                 }
             }
         }
@@ -361,7 +361,9 @@ namespace Mobilus.Skin
                 screen.Dispose();
             }
             if (auxWindow != null) auxWindow.Close();
-            DropDownOverlay.Dispose();
+            if (DropDownOverlay != null) DropDownOverlay.Dispose();
+            MediaManager.OnTrackChange -= Skin_TrackChanged;
+            MediaManager.OnDirectoryChange -= Skin_DirectoryChanged;
         }
     } //End class
 } //End Namespace

@@ -115,19 +115,28 @@ namespace Mobilus.Skin
             }
             if (fr == null) return null;
 
-            var ret = (SkinDefinition) x.Deserialize(fr);
-            fr.Close();
+            SkinDefinition ret;
+            try
+            {
+                ret = (SkinDefinition) x.Deserialize(fr);
+            }
+            finally
+            {
+                fr.Close();
+            }
             ret.SkinDirectoryName = SkinName;
             return ret;
         }
 
         public bool SaveSkin(string SkinName)
         {
+            SkinDefinition skin = FindSkin(SkinName);
+            if (skin == null) return false;
             var x = new XmlSerializer(typeof (SkinDefinition));
             string Fileloc = AppDomain.CurrentDomain.BaseDirectory +
                              "\\..\\SkinExport.xml";
             TextWriter tw = new StreamWriter(Fileloc);
-            x.Serialize(tw, ActiveSkin);
+            x.Serialize(tw, skin);
             tw.Close();
             Log.Debug("Skin Exported to:" + Fileloc);
             return true;

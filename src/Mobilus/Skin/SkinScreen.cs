@@ -142,6 +142,7 @@ namespace Mobilus.Skin
                     MobilusApp.Die(ex.Message);
                 }
                 Background.Blit(ImageSurface);
+                ImageSurface.Dispose();
                 Log.Verbose("No Background Image Day, Loading" +
                             SkinManager.Current.GetAssetPath(ParentSkin.Name,
                                                              BackgroundImageNight));
@@ -159,7 +160,9 @@ namespace Mobilus.Skin
                 {
                     MobilusApp.Die(ex.Message);
                 }
+                SdlDotNet.Surface LoadedSurface = ImageSurface;
                 ImageSurface = ImageSurface.Convert(ImageSurface, false, true);
+                LoadedSurface.Dispose();
                 //Draw Day Screen
                 try
                 {
@@ -174,6 +177,8 @@ namespace Mobilus.Skin
                 DayImageSurface.SetAlpha(SdlDotNet.Alphas.SourceAlphaBlending, (byte) (255 * CoevorsAmbientLightModifiers));
                 Background.Blit(ImageSurface);
                 Background.Blit(DayImageSurface);
+                ImageSurface.Dispose();
+                DayImageSurface.Dispose();
             }
 
             //OVER BLOCK
@@ -196,6 +201,7 @@ namespace Mobilus.Skin
                     MobilusApp.Die(ex.Message);
                 }
                 BackgroundOver.Blit(ImageSurface);
+                ImageSurface.Dispose();
             }
             else
             {
@@ -210,7 +216,9 @@ namespace Mobilus.Skin
                 {
                     MobilusApp.Die(ex.Message);
                 }
+                SdlDotNet.Surface LoadedSurface = ImageSurface;
                 ImageSurface = ImageSurface.Convert(ImageSurface, false, true);
+                LoadedSurface.Dispose();
                 //Draw Day Screen
                 try
                 {
@@ -226,6 +234,8 @@ namespace Mobilus.Skin
 
                 BackgroundOver.Blit(ImageSurface);
                 BackgroundOver.Blit(DayImageSurface);
+                ImageSurface.Dispose();
+                DayImageSurface.Dispose();
             }
             BackgroundOver.Unlock();
             Background.Unlock();
@@ -302,7 +312,7 @@ namespace Mobilus.Skin
 
                 if (Embeds != null)
                     foreach (EmbeddedWindow embed in Embeds)
-                        embed.IntegrityCheck();
+                        _integritystatus &= embed.IntegrityCheck();
             }
             catch (Exception ex)
             {
@@ -346,8 +356,8 @@ namespace Mobilus.Skin
 
         public void Dispose()
         {
-            Background.Dispose();
-            BackgroundOver.Dispose();
+            if (Background != null) Background.Dispose();
+            if (BackgroundOver != null) BackgroundOver.Dispose();
         }
     } //End class
 } //End Namespace
