@@ -194,7 +194,7 @@ namespace Mobilus
 			if (System.Environment.OSVersion.Platform == PlatformID.Win32NT) //SDL writes a larger X11 record elsewhere
 				Sdl.SDL_GetWMInfo ( out winInfo );
 
-			Win32.SetWindowPos(new System.IntPtr(winInfo.window), System.IntPtr.Zero, Config.Current.ScreenPosition.X, Config.Current.ScreenPosition.Y, SkinManager.Current.ActiveSkin.Width, SkinManager.Current.ActiveSkin.Height, 0);
+			Win32.SetWindowPos(new System.IntPtr(winInfo.window), new System.IntPtr(-1) /*HWND_TOPMOST*/, Config.Current.ScreenPosition.X, Config.Current.ScreenPosition.Y, SkinManager.Current.ActiveSkin.Width, SkinManager.Current.ActiveSkin.Height, 0);
 			#endregion
 
 			#region Run SDL Main Render Loop

@@ -115,18 +115,10 @@ namespace Mobilus.FMod {
         }
 
         public void PreviousTrack() {
-            if (MediaManager.Current.CurrentTrackID <= 0) {
-                Log.Verbose("Already at the first track");
-                return;
-            }
             this.PlayTrack(MediaManager.Current.PreviousTrack());
         }
 
         public void NextTrack() {
-            if (MediaManager.Current.CurrentTrackID + 1 >= MediaManager.Current.CurrentMedia.Items.Length) {
-                Log.Verbose("Already at the last track");
-                return;
-            }
             this.PlayTrack(MediaManager.Current.NextTrack());
         }
 

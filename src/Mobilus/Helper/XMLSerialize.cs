@@ -13,12 +13,12 @@ namespace Mobilus.Helper
 
         public static bool SerializeObject(object Obj, string File)
         {
+            TextWriter textWriter = null;
             try
             {
                 XmlSerializer serializer = new XmlSerializer(Obj.GetType());
-                TextWriter textWriter = new StreamWriter(File);
+                textWriter = new StreamWriter(File);
                 serializer.Serialize(textWriter, Obj);
-                textWriter.Close();
             }
            catch(Exception e)
             {
@@ -30,6 +30,11 @@ namespace Mobilus.Helper
                }
 
                 return false;
+            }
+            finally
+            {
+                if (textWriter != null)
+                    textWriter.Close();
             }
 
             return true;
@@ -55,10 +60,19 @@ namespace Mobilus.Helper
                 return null;
             }
 
-                object Obj= serializer.Deserialize(textReader);
+            try
+            {
+                return serializer.Deserialize(textReader);
+            }
+            catch(Exception e)
+            {
+                Log.Exception(String.Format("Deserialization of {0} Failed: {1}",File,e.Message));
+                throw;
+            }
+            finally
+            {
                 textReader.Close();
-
-                return Obj;
+            }
         }
     }
 }

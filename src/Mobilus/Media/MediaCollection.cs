@@ -54,7 +54,7 @@ namespace Mobilus.Media //We dont want these classes to be confused with .NET's 
         }
 
         public string GetFullTrackLocation(int TrackIndex) {
-            return String.Format("{0}\\{1}",Items[TrackIndex].Directory, Items[TrackIndex].Filename);
+            return Items[TrackIndex].GetFullPath();
         }
 
         public string GetFirstDirectory() {

@@ -107,7 +107,7 @@ namespace Mobilus.Media {
             Log.Verbose("Trying to advance one directory");
             for (int i = this.CurrentTrackID; i >= 0; i--) {
                 if (this.CurrentMedia.Items[i].Directory != this.CurrentMedia.Items[this.CurrentTrackID].Directory) {
-                    this.CurrentMedia.CurrentDirectory++;
+                    this.CurrentMedia.CurrentDirectory--;
 
                     this.CurrentDirectory = this.CurrentMedia.Items[i].Directory;
 
@@ -146,6 +146,10 @@ namespace Mobilus.Media {
             return "";
         }
         public string NextTrack() {
+            if (this.CurrentTrackID + 1 >= this.CurrentMedia.Items.Length) {
+                Log.Verbose("Already at the last track");
+                return null;
+            }
 
             MediaItem Item = this.CurrentMedia.Items[++this.CurrentTrackID];
 
@@ -161,6 +165,10 @@ namespace Mobilus.Media {
         }
 
         public string PreviousTrack() {
+            if (this.CurrentTrackID <= 0) {
+                Log.Verbose("Already at the first track");
+                return null;
+            }
 
             MediaItem Item = this.CurrentMedia.Items[--this.CurrentTrackID];
 

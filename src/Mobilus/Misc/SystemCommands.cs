@@ -210,7 +210,7 @@ namespace Mobilus
           else
             lb = SkinManager.Current.ActiveSkin.GetListbox(ci.Object);
 
-					if(ci.Command == "")
+					if(lb.Name == null || ci.Command == "") //GetListbox hands back a blank Listbox for one it cannot find
 						break;
 
           switch(ci.Command)
@@ -220,15 +220,15 @@ namespace Mobilus
               break;
             
 						case "SelectValue":	
-              lb.SelectValue((String)GetVariable(ci.Argument));
+              lb.SelectValue(GetVariable(ci.Argument) as String);
               break;
 
             case "SelectItem":
-              lb.SelectItem((String)GetVariable(ci.Argument));
+              lb.SelectItem(GetVariable(ci.Argument) as String);
               break;
               
             case "SelectText":
-              lb.SelectText((String)GetVariable(ci.Argument));
+              lb.SelectText(GetVariable(ci.Argument) as String);
               break;
               
             case "DeselectAll":

@@ -34,6 +34,11 @@ namespace Mobilus.User
 				&& (RFIDTagID == p.RFIDTagID);
 		}
 
+		public override int GetHashCode()
+		{
+			return (Name + "\n" + RFIDTagID + "\n" + Priority).GetHashCode();
+		}
+
 	  public static bool operator ==(Profile c, Profile p)
 		{
 			if ((object)c == null || (object)p == null)
