@@ -273,6 +273,8 @@ namespace SdlDotNet
 			return Result(antiAlias ? SdlTtf.TTF_RenderUTF8_Blended(handle, text, C(fore))
 				: SdlTtf.TTF_RenderUTF8_Solid(handle, text, C(fore)), text);
 		}
+
+		public void Dispose() { SdlTtf.TTF_CloseFont(handle); }
 	}
 
 	public class Polygon

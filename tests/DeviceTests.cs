@@ -115,7 +115,7 @@ namespace Mobilus.Tests
             xml = xml.Replace("ShowScreen(Lists)\" PointList=\"712", "ShowScreen(Embed)\" PointList=\"712");
             xml = xml.Replace("  </Screens>", "<SkinScreen DayImage=\"lists_day.png\" NightImage=\"lists_night.png\"><Name>Embed</Name><Buttons>"
                 + "<CommandButton Name=\"Back\" Command=\"Screen.Embed.ShowScreen(Main)\" PointList=\"620,410,790,410,790,470,620,470\" /></Buttons><Embeds>"
-                + Embed("E1", dir + "/run.sh") + Embed("E2", dir + "/end.sh") + "</Embeds></SkinScreen></Screens>");
+                + Embed("E1", dir + "/run.sh") + Embed("E2", dir + "/end.sh") + Embed("E3", "") + "</Embeds></SkinScreen></Screens>");
             File.WriteAllText(skin, xml);
 
             var alive = new List<bool>();

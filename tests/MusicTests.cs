@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -109,32 +110,40 @@ namespace Mobilus.Tests
             Assert.Equal(new[] { true, true }, selected);
         }
 
-        [Fact]
-        public void VolumeSliderStartsAtTheVolumeAndDraggingSetsIt()
+        [Theory]
+        [InlineData(false, 0.0, 0.5)]
+        [InlineData(true, 0.5, 0.75)] // a horizontal one from 0.5, laid along the top band at x 300
+        public void VolumeSliderStartsAtTheVolumeAndDraggingSetsIt(bool across, double min, double half)
         {
-            MobilusHome.Make();
+            string skin = MobilusHome.Make() + "/Skins/Classic/skin.xml";
+            if (across) File.WriteAllText(skin, File.ReadAllText(skin).Replace("Width=\"40\" Height=\"290\" SliderHeight=\"30\" Orientation=\"Vertical\"", "Width=\"290\" Height=\"40\" SliderHeight=\"30\" Orientation=\"Horizontal\"")
+                .Replace("<Location X=\"660\" Y=\"80\" /><MinValue>0", "<Location X=\"300\" Y=\"0\" /><MinValue>0.5"));
             int start = 0;
+            var volumes = new List<object>();
             MobilusHome.Start(() =>
             {
                 foreach (int x in new[] { 752, 752, 669, 705 }) MobilusHome.Click(x, x > 720 ? 158 : 440); // VolumeDown x2 (0.9), Stereo, Back
                 start = (int) Screen("Main").Sliders[0].GetFieldValue("");
-                Mouse(Sdl.SDL_MOUSEBUTTONDOWN, 80 + start + 15);
-                Mouse(Sdl.SDL_MOUSEMOTION, 200);
-                Mouse(Sdl.SDL_MOUSEMOTION, 240);
-                Mouse(Sdl.SDL_MOUSEBUTTONUP, 240);
+                foreach (int[] drag in new[] { new[] { start + 15, 100, 145 }, new[] { 145, 600 } }) // grabbed 15 px into the knob: to half way, to the end
+                {
+                    Mouse(Sdl.SDL_MOUSEBUTTONDOWN, drag[0], across);
+                    foreach (int to in drag.Skip(1)) Mouse(Sdl.SDL_MOUSEMOTION, to, across);
+                    Mouse(Sdl.SDL_MOUSEBUTTONUP, drag.Last(), across);
+                    volumes.Add(SystemCommandEvent.GetVariable("Sound.Master.Volume"));
+                }
             });
 
-            Assert.InRange(start, 260, 261); // 0.9 of 290
-            Assert.Equal(0.5, SystemCommandEvent.GetVariable("Sound.Master.Volume")); // knob top at 145 of 290
-            Assert.Equal(64, SdlMixer.Mix_VolumeMusic(-1));
+            Assert.InRange((0.9 - min) / (1 - min) * 260 - start, 0, 1); // 0.9 along the track, less the knob's 30
+            Assert.Equal(new object[] { half, 1.0 }, volumes); // knob at 130 of 260, then at the end
+            Assert.Equal(128, SdlMixer.Mix_VolumeMusic(-1));
             Assert.Equal(0.0, SystemCommandEvent.GetVariable("Sound.Master.Balance"));
         }
 
-        static void Mouse(int type, int y)
+        static void Mouse(int type, int along, bool across)
         {
             Sdl.SDL_Event e = new Sdl.SDL_Event();
             e.type = e.button.type = (byte) type; // a motion event holds x and y where a button event does
-            e.button.x = 680; e.button.y = (short) y;
+            e.button.x = (short) (across ? 300 + along : 680); e.button.y = (short) (across ? 20 : 80 + along);
             Sdl.SDL_PushEvent(out e);
             Thread.Sleep(200);
         }
@@ -164,6 +173,12 @@ namespace Mobilus.Tests
 
             Assert.Equal(new[] { 0, 0, 2, 2, 3, 3, 0, 2, 1 }, ids);
             Assert.Equal(Items[1].Directory, MediaManager.Current.CurrentDirectory);
+            MediaManager.Current.CurrentTrackID = 3; // the index itself stays at its edges
+            Assert.Null(MediaManager.Current.NextTrack());
+            Assert.Equal(3, MediaManager.Current.CurrentTrackID);
+            MediaManager.Current.CurrentTrackID = 0;
+            Assert.Null(MediaManager.Current.PreviousTrack());
+            Assert.Equal(0, MediaManager.Current.CurrentTrackID);
         }
 
         [Fact]

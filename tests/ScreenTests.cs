@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Mobilus.Helper;
 using Mobilus.Media;
@@ -42,6 +43,9 @@ namespace Mobilus.Tests
             Assert.Equal(2, pick.Items.Count);
             Assert.Equal(new object[] { 27, 18, Selected(pick, true), "", Selected(pick) }, seen);
             Assert.Equal(MediaManager.Current.CurrentMedia.Items[MediaManager.Current.CurrentTrackID].GetFullPath(), pick.GetValue(Selected(pick)));
+            pick.Items = null; // as a listbox with no Items element
+            Assert.True(pick.IntegrityCheck());
+            Assert.Empty(pick.Items);
         }
 
         [Fact]
@@ -76,19 +80,22 @@ namespace Mobilus.Tests
         [Fact]
         public void SkinListShowsInfoAndActivatesNightForThisAndTheNextStart()
         {
-            string dir = MobilusHome.Make();
+            string dir = MobilusHome.Make(), skin = dir + "/Skins/Classic/skin.xml";
+            File.WriteAllText(skin, File.ReadAllText(skin).Replace("<Items />\n        </Listbox>\n      </ListBoxes>\n    </SkinScreen>\n    <SkinScreen DayImage=\"stereo",
+                "<Items xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"><anyType xsi:type=\"ListboxItem\"><Name>An old item of the skin</Name><Value>x</Value></anyType></Items></Listbox></ListBoxes></SkinScreen><SkinScreen DayImage=\"stereo"));
             var seen = new List<object>();
             MobilusHome.Start(() =>
             {
                 C(590, 440); C(705, 440); C(590, 440); // Skins, Back, Skins: the list is filled anew
                 Listbox list = Skin.GetListbox("SkinList");
                 seen.Add(list.Items.Count);
+                seen.Add(MobilusHome.Pixel(290, 90) == MobilusHome.ImagePixel("Classic/skins_day.png", 290, 90)); // the old item is not drawn
                 C(100, 91 + 22 * list.Items.IndexOf(list.GetItem("Night")));
                 seen.Add(Text("Name"));
                 seen.Add(Text("Description"));
                 C(430, 440); // Activate
             });
-            Assert.Equal(new object[] { 2, "Night", "Dark red placeholder skin" }, seen);
+            Assert.Equal(new object[] { 2, true, "Night", "Dark red placeholder skin" }, seen);
             Assert.Equal("Night", Skin.Name);
             Assert.Equal("Skins", Skin.ActiveScreen.Name);
             Assert.Contains("<StartingSkin>Night</StartingSkin>", File.ReadAllText(dir + "/Config/config.xml"));
@@ -160,14 +167,22 @@ namespace Mobilus.Tests
         }
 
         [Fact]
-        public void AnUnknownSkinNameChangesNothing()
+        public void AnUnknownSkinListboxOrVariableChangesNothing()
         {
             string dir = MobilusHome.Make();
             MobilusHome.Start(() => C(590, 440)); // Skins
+            foreach (string screen in new[] { "Skins", "Stereo" }) // the Stereo screen has no listbox
+            {
+                Skin.ShowScreen(screen);
+                foreach (string c in new[] { "Listbox.SkinList.SelectValue(Music.Player.Nothing)", "Listbox.Nowhere.Scroll(1)", "Listbox.Nowhere.SelectAll",
+                    "Skin.SkinList.ShowSkinInfo(Listbox.Nowhere.SelectedValue)", "Music.Player.Play(Listbox.Nowhere.SelectedValue)" })
+                    SystemCommandEvent.ExecuteCommand(c, null);
+            }
             SystemCommandEvent.ExecuteCommand("Skin.SkinList.ActivateSkin(Nowhere)", null);
             SkinManager.Current.ShowSkinInfo("Nowhere");
             Assert.Equal("Classic", Skin.Name);
             Assert.Equal("--Invalid--", Text("Name"));
+            Assert.Equal(2, Regex.Matches(MobilusHome.Log(), "Play command failed").Count);
             Assert.Contains("<StartingSkin>Classic</StartingSkin>", File.ReadAllText(dir + "/Config/config.xml"));
             Assert.Contains("skin does not exist! [Nowhere]", MobilusHome.Log());
         }

@@ -158,8 +158,15 @@ namespace Mobilus.Skin.InterfaceObjects
 					srfTmp.Dispose();
 				}
 			}
+			if(Debug) //the indexed list, built anew when the items change
+			{
+				if(this.HasChanged)
+				{
+					this.IntegrityCheck();
+				}
+				Screen.Blit(tmp, Location.GetPoint());
+			}
 			this.HasChanged = false;
-			Screen.Blit(tmp, Location.GetPoint());
 			return true;
 		}
 
@@ -298,31 +305,33 @@ namespace Mobilus.Skin.InterfaceObjects
 			{
 				Location = new MPoint(0,0);
 			}
-
-
-
+			if(this.Items == null)
+			{
+				this.Items = new ArrayList();
+			}
+			if(this.tmp != null)
+			{
+				this.tmp.Dispose();
+			}
 			this.tmp = new Surface(this.Width, (this.Items.Count*(int.Parse(this.FontSize)+2)));
 			tmp.TransparentColor = Color.Black;
 			for(int x=0; x<this.Items.Count; x++)
 			{
 				ListboxItem li = (ListboxItem)this.Items[x];
+				Surface text;
 				if(li.Selected)
 				{
-					tmp.Blit(this.Fnt.Render("[" + x + "] " + li.Name, this.SelectedForeColor.GetColor(), this.SelectedBackColor.GetColor()), 
-						new Point(li.Depth*10,x*(int.Parse(this.FontSize)+2))); 
+					text = this.Fnt.Render("[" + x + "] " + li.Name, this.SelectedForeColor.GetColor(), this.SelectedBackColor.GetColor());
 				}
 				else
 				{
-					tmp.Blit(this.Fnt.Render("[" + x + "] " + li.Name, this.ForeColor.GetColor(), this.BackColor.GetColor()), 
-						new Point(li.Depth*10,x*(int.Parse(this.FontSize)+2)));
+					text = this.Fnt.Render("[" + x + "] " + li.Name, this.ForeColor.GetColor(), this.BackColor.GetColor());
 				}
+				tmp.Blit(text, new Point(li.Depth*10,x*(int.Parse(this.FontSize)+2)));
+				text.Dispose();
 			}
 			tmp.TransparentColor = this.BackColor.GetColor();
 			tmp.Transparent = true;
-			if(this.Items == null)
-			{
-				this.Items = new ArrayList();
-			}
 			this.HasChanged = true;
 			return r;
 		}

@@ -99,11 +99,25 @@ namespace Mobilus.Skin.InterfaceObjects
 		{
 			Point p = this.Location.GetPoint();
 			Point sp = this.Location.GetPoint();
-			sp.Y = sp.Y + this.SlidePosition;
+			if(Orientation == SliderOrientation.Vertical)
+			{
+				sp.Y = sp.Y + this.SlidePosition;
+			}
+			else
+			{
+				sp.X = sp.X + this.SlidePosition;
+			}
 			if(Debug)
 			{
 				Screen.DrawBox(new Box(p, new Point(p.X + Width, p.Y + Height)), Color.Green);
-				Screen.DrawBox(new Box(sp, new Point(p.X + Width, sp.Y + SliderHeight)), Color.Red);
+				if(Orientation == SliderOrientation.Vertical)
+				{
+					Screen.DrawBox(new Box(sp, new Point(p.X + Width, sp.Y + SliderHeight)), Color.Red);
+				}
+				else
+				{
+					Screen.DrawBox(new Box(sp, new Point(sp.X + SliderHeight, p.Y + Height)), Color.Red);
+				}
 			}
 			else
 			{
@@ -132,9 +146,10 @@ namespace Mobilus.Skin.InterfaceObjects
 			{
 				SlidePosition = 0;
 			}
-			if(SlidePosition > this.Height)
+			int Track = (Orientation == SliderOrientation.Vertical ? this.Height : this.Width) - this.SliderHeight;
+			if(SlidePosition > Track)
 			{
-				SlidePosition = Height;
+				SlidePosition = Track;
 			}
 		}
 
@@ -154,7 +169,14 @@ namespace Mobilus.Skin.InterfaceObjects
 			this.MouseDown = (Clicked && e.ButtonPressed);
 			if(this.MouseDown)
 			{
-				MouseCursorOffset = e.Position.Y - (this.Location.Y + this.SlidePosition);
+				if(Orientation == SliderOrientation.Vertical)
+				{
+					MouseCursorOffset = e.Position.Y - (this.Location.Y + this.SlidePosition);
+				}
+				else
+				{
+					MouseCursorOffset = e.Position.X - (this.Location.X + this.SlidePosition);
+				}
 			}
 			return false;
 		}
@@ -176,12 +198,12 @@ namespace Mobilus.Skin.InterfaceObjects
 					}
 					if(LinkToVariable != null && LinkToVariable != "")
 					{
-						SystemCommandEvent.SetVariable(this.LinkToVariable, (double)(((this.maxValue-this.minValue) * ((double)this.SlidePosition/(double)this.Height))));
+						SystemCommandEvent.SetVariable(this.LinkToVariable, (double)(this.minValue + ((this.maxValue-this.minValue) * ((double)this.SlidePosition/(double)(this.Height - SliderHeight)))));
 					}
 				}
 				else if(Orientation == SliderOrientation.Horizontal)
 				{
-					SlidePosition = e.X - this.Location.X;
+					SlidePosition = (e.X - MouseCursorOffset) - this.Location.X;
 					if(SlidePosition < 0)
 					{
 						this.SlidePosition = 0;
@@ -192,7 +214,7 @@ namespace Mobilus.Skin.InterfaceObjects
 					}
 					if(LinkToVariable != null && LinkToVariable != "")
 					{
-						SystemCommandEvent.SetVariable(LinkToVariable, (this.maxValue-this.minValue) * ((double)this.SlidePosition / (double)this.Width));
+						SystemCommandEvent.SetVariable(LinkToVariable, this.minValue + (this.maxValue-this.minValue) * ((double)this.SlidePosition / (double)(this.Width - SliderHeight)));
 					}				
 				}
 			}
@@ -240,9 +262,9 @@ namespace Mobilus.Skin.InterfaceObjects
 
 			if(this.LinkToVariable != null && this.LinkToVariable != "")
 			{
-				int DefaultValue = (int)((float.Parse(SystemCommandEvent.GetVariable(this.LinkToVariable).ToString()) / (maxValue-minValue))*this.Height);
+				int DefaultValue = (int)(((float.Parse(SystemCommandEvent.GetVariable(this.LinkToVariable).ToString()) - minValue) / (maxValue-minValue))*((Orientation == SliderOrientation.Vertical ? this.Height : this.Width) - SliderHeight));
 				Log.Verbose("Setting Default Slider Position: " + DefaultValue + "-" + SystemCommandEvent.GetVariable(LinkToVariable).ToString());
-				this.SlidePosition = DefaultValue;
+				this.SetSlidePosition(DefaultValue);
 			}
 
 			

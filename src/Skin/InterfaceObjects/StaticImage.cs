@@ -35,6 +35,7 @@ namespace Mobilus.Skin.InterfaceObjects
 		public StaticImage(string Name, Point Anchor)
 		{
 			this.Name = Name;
+			this.Anchor = new MPoint(Anchor);
 		}
 		#endregion
 

@@ -67,7 +67,7 @@ namespace Mobilus.Skin.InterfaceObjects
 			this.Text = "TextArea: " + Name;
 			this.Anchor = new MPoint(Anchor);
 
-			Fnt = new Font(SkinManager.Current.GetAssetPath(this.ParentScreen.ParentSkin.Name, "Danley.ttf"), 24);
+			Fnt = new Font(SkinManager.Current.GetAssetPath("Danley.ttf"), 24); //no ParentScreen yet: the active skin's
 			tmp = new Surface(Video.Screen.Width, 50);
 			BackColor = new MColor(Color.Black);
 			ForeColor = new MColor(Color.Yellow);
@@ -131,6 +131,10 @@ namespace Mobilus.Skin.InterfaceObjects
 				this.foreColor = this.ForeColor.GetColor();
 				this.backColor = this.BackColor.GetColor();
 			}
+			if(this.tmp != null)
+			{
+				this.tmp.Dispose();
+			}
 			this.tmp = new Surface(Video.Screen.Width, int.Parse(this.FontSize)+2);
 			this.tmp.Fill(this.BackColor.GetColor());
 			if(this.Text == null)
@@ -176,6 +180,7 @@ namespace Mobilus.Skin.InterfaceObjects
 		public void Dispose()
 		{
 			this.tmp.Dispose();
+			this.Fnt.Dispose();
 		}
 
 		#endregion

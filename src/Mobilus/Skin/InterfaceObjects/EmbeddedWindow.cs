@@ -106,9 +106,13 @@ namespace Mobilus.Skin.InterfaceObjects
 
         public override void OnHide()
         {
-            if (!p.HasExited) //a program that ended by itself has no window to close: Mono throws
-                p.CloseMainWindow();
-            p.Close();
+            pb.Click -= new EventHandler(pb_Click); //OnShow adds it again
+            if (p != null) { //no program was started
+                if (!p.HasExited) //a program that ended by itself has no window to close: Mono throws
+                    p.CloseMainWindow();
+                p.Close();
+                p = null;
+            }
 
             //this.pb = null; //the next OnShow uses it again
 
@@ -139,6 +143,7 @@ namespace Mobilus.Skin.InterfaceObjects
                     return;
                 }
 
+                p.WaitForInputIdle(); //its main window exists once it waits for input
                 ApplicationHandle = p.MainWindowHandle;
 
                 Win32.SetParent(p.MainWindowHandle,pb.Handle);
