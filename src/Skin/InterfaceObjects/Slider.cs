@@ -60,6 +60,8 @@ namespace Mobilus.Skin.InterfaceObjects
 		private Surface Off;
 		private int MouseCursorOffset;
 		private bool MouseDown = false;
+		//How far the knob travels along the slider
+		private int Track { get { return (Orientation == SliderOrientation.Vertical ? this.Height : this.Width) - this.SliderHeight; } }
 		#endregion
 
 
@@ -146,7 +148,6 @@ namespace Mobilus.Skin.InterfaceObjects
 			{
 				SlidePosition = 0;
 			}
-			int Track = (Orientation == SliderOrientation.Vertical ? this.Height : this.Width) - this.SliderHeight;
 			if(SlidePosition > Track)
 			{
 				SlidePosition = Track;
@@ -262,7 +263,7 @@ namespace Mobilus.Skin.InterfaceObjects
 
 			if(this.LinkToVariable != null && this.LinkToVariable != "")
 			{
-				int DefaultValue = (int)(((float.Parse(SystemCommandEvent.GetVariable(this.LinkToVariable).ToString()) - minValue) / (maxValue-minValue))*((Orientation == SliderOrientation.Vertical ? this.Height : this.Width) - SliderHeight));
+				int DefaultValue = (int)(((float.Parse(SystemCommandEvent.GetVariable(this.LinkToVariable).ToString()) - minValue) / (maxValue-minValue))*Track);
 				Log.Verbose("Setting Default Slider Position: " + DefaultValue + "-" + SystemCommandEvent.GetVariable(LinkToVariable).ToString());
 				this.SetSlidePosition(DefaultValue);
 			}
