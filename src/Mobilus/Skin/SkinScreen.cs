@@ -100,7 +100,7 @@ namespace Mobilus.Skin
 
         public void UpdateInterfaceSurfaces()
         {
-            double CoevorsAmbientLightModifiers = Environment.AmbientLightLevel/1000.0;
+            double AmbientLightModifier = Environment.AmbientLightLevel/1000.0;
             RenderedLightLevel = Environment.AmbientLightLevel;
             string skinsPath = SkinManager.Current.GetSkinPath(ParentSkin.Name);
             SdlDotNet.Surface ImageSurface = null;
@@ -174,7 +174,7 @@ namespace Mobilus.Skin
                 {
                     MobilusApp.Die(ex.Message);
                 }
-                DayImageSurface.SetAlpha(SdlDotNet.Alphas.SourceAlphaBlending, (byte) (255 * CoevorsAmbientLightModifiers));
+                DayImageSurface.SetAlpha(SdlDotNet.Alphas.SourceAlphaBlending, (byte) (255 * AmbientLightModifier));
                 Background.Blit(ImageSurface);
                 Background.Blit(DayImageSurface);
                 ImageSurface.Dispose();
@@ -230,7 +230,7 @@ namespace Mobilus.Skin
                 {
                     MobilusApp.Die(ex.Message);
                 }
-                DayImageSurface.SetAlpha(SdlDotNet.Alphas.SourceAlphaBlending, (byte) (255 * CoevorsAmbientLightModifiers));
+                DayImageSurface.SetAlpha(SdlDotNet.Alphas.SourceAlphaBlending, (byte) (255 * AmbientLightModifier));
 
                 BackgroundOver.Blit(ImageSurface);
                 BackgroundOver.Blit(DayImageSurface);

@@ -72,7 +72,7 @@ namespace Mobilus.Skin.InterfaceObjects
 		private ListboxItem SelectedItem;
 		private bool HasChanged = true;
 		private int ScrollPosition;
-		private Surface tmp;
+		private Surface IndexedList;
 		#endregion
 		
 		#region Constructors
@@ -164,7 +164,7 @@ namespace Mobilus.Skin.InterfaceObjects
 				{
 					this.IntegrityCheck();
 				}
-				Screen.Blit(tmp, Location.GetPoint());
+				Screen.Blit(IndexedList, Location.GetPoint());
 			}
 			this.HasChanged = false;
 			return true;
@@ -290,7 +290,7 @@ namespace Mobilus.Skin.InterfaceObjects
 		public override bool IntegrityCheck()
 		{
 			bool r = true;
-			if(this.Fnt == null || this.tmp == null)
+			if(this.Fnt == null || this.IndexedList == null)
 			{
 				try
 				{
@@ -309,12 +309,12 @@ namespace Mobilus.Skin.InterfaceObjects
 			{
 				this.Items = new ArrayList();
 			}
-			if(this.tmp != null)
+			if(this.IndexedList != null)
 			{
-				this.tmp.Dispose();
+				this.IndexedList.Dispose();
 			}
-			this.tmp = new Surface(this.Width, (this.Items.Count*(int.Parse(this.FontSize)+2)));
-			tmp.TransparentColor = Color.Black;
+			this.IndexedList = new Surface(this.Width, (this.Items.Count*(int.Parse(this.FontSize)+2)));
+			IndexedList.TransparentColor = Color.Black;
 			for(int x=0; x<this.Items.Count; x++)
 			{
 				ListboxItem li = (ListboxItem)this.Items[x];
@@ -327,11 +327,11 @@ namespace Mobilus.Skin.InterfaceObjects
 				{
 					text = this.Fnt.Render("[" + x + "] " + li.Name, this.ForeColor.GetColor(), this.BackColor.GetColor());
 				}
-				tmp.Blit(text, new Point(li.Depth*10,x*(int.Parse(this.FontSize)+2)));
+				IndexedList.Blit(text, new Point(li.Depth*10,x*(int.Parse(this.FontSize)+2)));
 				text.Dispose();
 			}
-			tmp.TransparentColor = this.BackColor.GetColor();
-			tmp.Transparent = true;
+			IndexedList.TransparentColor = this.BackColor.GetColor();
+			IndexedList.Transparent = true;
 			this.HasChanged = true;
 			return r;
 		}
@@ -445,7 +445,7 @@ namespace Mobilus.Skin.InterfaceObjects
 
 		public void Dispose()
 		{
-			this.tmp.Dispose();
+			this.IndexedList.Dispose();
 		}
 
 		#endregion

@@ -31,7 +31,7 @@ namespace Mobilus.Skin.InterfaceObjects
 		
 		private Font Fnt;
 
-		private Surface tmp;
+		private Surface TextSurface;
 
 		private Color foreColor;
 
@@ -68,10 +68,10 @@ namespace Mobilus.Skin.InterfaceObjects
 			this.Anchor = new MPoint(Anchor);
 
 			Fnt = new Font(SkinManager.Current.GetAssetPath("Danley.ttf"), 24); //no ParentScreen yet: the active skin's
-			tmp = new Surface(Video.Screen.Width, 50);
+			TextSurface = new Surface(Video.Screen.Width, 50);
 			BackColor = new MColor(Color.Black);
 			ForeColor = new MColor(Color.Yellow);
-			tmp.Fill(BackColor.GetColor());
+			TextSurface.Fill(BackColor.GetColor());
 		}
 		#endregion
 		#region Overrides
@@ -89,14 +89,14 @@ namespace Mobilus.Skin.InterfaceObjects
 				}
 				if(this.HasChanged)
 				{
-					if(tmp != null)
+					if(TextSurface != null)
 					{
-						tmp.Dispose();
+						TextSurface.Dispose();
 					}
-					tmp = Fnt.Render(this.Text, true, this.foreColor);
+					TextSurface = Fnt.Render(this.Text, true, this.foreColor);
 					this.HasChanged = false;
 				}
-				Screen.Blit(tmp, this.Anchor.GetPoint());
+				Screen.Blit(TextSurface, this.Anchor.GetPoint());
 			}
 			return true;
 		}
@@ -118,7 +118,7 @@ namespace Mobilus.Skin.InterfaceObjects
 		public override bool IntegrityCheck()
 		{
 			bool r = true;
-			if(this.Fnt == null || this.tmp == null)
+			if(this.Fnt == null || this.TextSurface == null)
 			{
 				try
 				{
@@ -131,12 +131,12 @@ namespace Mobilus.Skin.InterfaceObjects
 				this.foreColor = this.ForeColor.GetColor();
 				this.backColor = this.BackColor.GetColor();
 			}
-			if(this.tmp != null)
+			if(this.TextSurface != null)
 			{
-				this.tmp.Dispose();
+				this.TextSurface.Dispose();
 			}
-			this.tmp = new Surface(Video.Screen.Width, int.Parse(this.FontSize)+2);
-			this.tmp.Fill(this.BackColor.GetColor());
+			this.TextSurface = new Surface(Video.Screen.Width, int.Parse(this.FontSize)+2);
+			this.TextSurface.Fill(this.BackColor.GetColor());
 			if(this.Text == null)
 			{
 				this.Text = "[" + Name + "]";
@@ -179,7 +179,7 @@ namespace Mobilus.Skin.InterfaceObjects
 
 		public void Dispose()
 		{
-			this.tmp.Dispose();
+			this.TextSurface.Dispose();
 			this.Fnt.Dispose();
 		}
 
