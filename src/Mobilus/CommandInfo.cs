@@ -28,9 +28,9 @@ namespace Mobilus
             int FirstBracket = RawCommandString.IndexOf("(");
             if (FirstBracket <= 0)
                 FirstBracket = RawCommandString.Length;
-            string command = ((string) RawCommandString.Clone()).Substring(0, FirstBracket);
+            string command = RawCommandString.Substring(0, FirstBracket);
             string[] Sequence = command.Split(".".ToCharArray());
-            string arguments = ((string) RawCommandString.Clone()).Substring(FirstBracket);
+            string arguments = RawCommandString.Substring(FirstBracket);
 
             if (Sequence.Length - 1 >= 0)
                 Command = Sequence[Sequence.Length - 1];

@@ -94,7 +94,7 @@ namespace Mobilus
 			Log.Info(String.Format(@"Current Date: {0}", DateTime.Now.ToLongDateString()));
 			Log.Info(String.Format(@"Current Time: {0}", DateTime.Now.ToLongTimeString()));
 			Log.Info(@"--------------------------------------------------------------------------");
-			Log.Info(string.Format(@"CLR Version: " + System.Environment.Version, new object[0]));
+			Log.Info(@"CLR Version: " + System.Environment.Version);
 			#endregion
 
 			Log.SystemInfo();

@@ -88,8 +88,7 @@ namespace Mobilus
           switch(ci.Command)
           {
             case "PlayTestSound":
-							string test = ci.Argument;
-              Mobilus.Stereo.StereoManager.Current.TestComponent(test);
+              Mobilus.Stereo.StereoManager.Current.TestComponent(ci.Argument);
               break;
             
 						default:

@@ -313,8 +313,8 @@ namespace Mobilus.Skin
                 SkinScreen screen = FindAuxillaryScreen();
                 if (screen != null)
                 {
-                    AuxWidth = (int) Config.Current.AuxWindow.Width;
-                    AuxHeight = (int) Config.Current.AuxWindow.Height;
+                    AuxWidth = Config.Current.AuxWindow.Width;
+                    AuxHeight = Config.Current.AuxWindow.Height;
                     //Get handle to the window
                     auxWindow = new Auxillary();
                     auxWindow.Show();

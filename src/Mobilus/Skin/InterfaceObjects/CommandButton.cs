@@ -136,8 +136,6 @@ namespace Mobilus.Skin.InterfaceObjects
 
         public override bool IntegrityCheck()
         {
-            bool rtn = true;
-
             if (ButtonPoly == null){
                 string[] Coords = PolyCoordsForXML.Split(",".ToCharArray());
                 if (Coords == null)
@@ -166,7 +164,7 @@ namespace Mobilus.Skin.InterfaceObjects
             if (this.ToggleCommand == null)
                 this.ToggleCommand = "";
 
-            return rtn;
+            return true;
         }
 
         public override void OnShow() 

@@ -129,7 +129,7 @@ namespace Mobilus.Skin.InterfaceObjects
                 
                 pb.Click += new EventHandler(pb_Click);
                 
-                Win32.SetParent((pb.Handle),new IntPtr(MobilusApp.winInfo.window));
+                Win32.SetParent(pb.Handle,new IntPtr(MobilusApp.winInfo.window));
                 startinfo = new ProcessStartInfo(ApplicationFile);
 
                 startinfo.WindowStyle = ProcessWindowStyle.Minimized;
@@ -153,7 +153,7 @@ namespace Mobilus.Skin.InterfaceObjects
 
                 style = Win32.GetWindowLong(ApplicationHandle, 0);
 
-                style = (Win32.WindowStyles)(Win32.WindowStyles.WS_VISIBLE | Win32.WindowStyles.WS_CHILD);
+                style = Win32.WindowStyles.WS_VISIBLE | Win32.WindowStyles.WS_CHILD;
                 
                 Win32.SetWindowLong(ApplicationHandle, -16, (int)style);
 
@@ -162,8 +162,6 @@ namespace Mobilus.Skin.InterfaceObjects
         }
 
         public override bool IntegrityCheck() {
-            bool rtn = true;
-
             if (Location.Equals(null))
                 Location = new MPoint(0,0);
 
@@ -171,7 +169,7 @@ namespace Mobilus.Skin.InterfaceObjects
                 Log.Verbose("EmbeddedWindow Failed");
             }
 
-            return rtn;
+            return true;
         }
 
         public void Dispose() {

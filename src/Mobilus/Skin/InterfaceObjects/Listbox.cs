@@ -289,7 +289,6 @@ namespace Mobilus.Skin.InterfaceObjects
 
 		public override bool IntegrityCheck()
 		{
-			bool r = true;
 			if(this.Fnt == null || this.IndexedList == null)
 			{
 				try
@@ -333,7 +332,7 @@ namespace Mobilus.Skin.InterfaceObjects
 			IndexedList.TransparentColor = this.BackColor.GetColor();
 			IndexedList.Transparent = true;
 			this.HasChanged = true;
-			return r;
+			return true;
 		}
 
 		public override void OnShow()

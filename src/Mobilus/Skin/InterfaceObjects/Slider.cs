@@ -199,7 +199,7 @@ namespace Mobilus.Skin.InterfaceObjects
 					}
 					if(LinkToVariable != null && LinkToVariable != "")
 					{
-						SystemCommandEvent.SetVariable(this.LinkToVariable, (double)(this.minValue + ((this.maxValue-this.minValue) * ((double)this.SlidePosition/(double)(this.Height - SliderHeight)))));
+						SystemCommandEvent.SetVariable(this.LinkToVariable, this.minValue + ((this.maxValue-this.minValue) * ((double)this.SlidePosition/(double)(this.Height - SliderHeight))));
 					}
 				}
 				else if(Orientation == SliderOrientation.Horizontal)
@@ -230,7 +230,7 @@ namespace Mobilus.Skin.InterfaceObjects
 		{
 			try
 			{
-				this.minValue = (double)double.Parse(this.MinValue);
+				this.minValue = double.Parse(this.MinValue);
 			}
 			catch
 			{
@@ -246,7 +246,7 @@ namespace Mobilus.Skin.InterfaceObjects
 
 			try
 			{
-				this.maxValue = (double)double.Parse(this.MaxValue);
+				this.maxValue = double.Parse(this.MaxValue);
 			}
 			catch
 			{
@@ -281,7 +281,6 @@ namespace Mobilus.Skin.InterfaceObjects
 		}
 		public override bool IntegrityCheck()
 		{
-			bool r = true;
 			if(this.Location.Equals(null))
 			{
 				Location = new MPoint(0,0);
@@ -302,7 +301,7 @@ namespace Mobilus.Skin.InterfaceObjects
 			{
 				MobilusApp.Die(ex.Message);
 			}
-			return r;
+			return true;
 		}
 
 		#endregion

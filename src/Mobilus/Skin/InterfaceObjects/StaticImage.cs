@@ -60,8 +60,7 @@ namespace Mobilus.Skin.InterfaceObjects
 
 		public override bool IntegrityCheck()
 		{
-			bool r = true;
-			return r;
+			return true;
 		}
 
 		public override object GetFieldValue(string FieldName)

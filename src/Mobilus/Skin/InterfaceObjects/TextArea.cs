@@ -117,7 +117,6 @@ namespace Mobilus.Skin.InterfaceObjects
 
 		public override bool IntegrityCheck()
 		{
-			bool r = true;
 			if(this.Fnt == null || this.TextSurface == null)
 			{
 				try
@@ -145,7 +144,7 @@ namespace Mobilus.Skin.InterfaceObjects
 			{
 				Anchor = new MPoint(0,0);
 			}
-			return r;
+			return true;
 		}
 
 		public override object GetFieldValue(string FieldName)
