@@ -156,7 +156,7 @@ namespace Mobilus.Skin.InterfaceObjects
             this.alpha = new Surface(this.BoundingRect.Width,this.BoundingRect.Height);
             this.alpha.Fill(Color.Black);
             
-            this.alpha.DrawFilledPolygon(this.AreaOrigin, Color.FromArgb(255,255,255,255));
+            this.alpha.DrawFilledPolygon(this.AreaOrigin, Color.White);
 
             if (Command == null)
                 Command = "";
